@@ -52,7 +52,7 @@ namespace Teltevel.Managers
 
         /// <summary>
         /// The saved value goes to the slider before the listener is attached, so setting it here
-        /// does not re-save it or touch the music source.
+        /// does not re-save it; both sources are given it below.
         /// </summary>
         private void InitializeVolume()
         {
@@ -69,10 +69,9 @@ namespace Teltevel.Managers
             // Apply volume
             if (aSource != null)
             {
-                // Only the effects source gets the saved volume at startup; the music source is
-                // set when the slider changes.
                 aSource.volume = savedVolume;
             }
+            if (MusicSource != null) MusicSource.volume = savedVolume;
 
             // Initialize Icon
             UpdateVolumeIcon(savedVolume);
@@ -131,6 +130,8 @@ namespace Teltevel.Managers
             aSource.Play();
         }
 
+        public void PlaySound(SFXType sound) => PlaySound((int)sound);
+
         public void OnOptionsBackClicked()
         {
             if (optionsPanel != null)
@@ -146,5 +147,7 @@ namespace Teltevel.Managers
             MusicSource.clip = aClips[clipIndex];
             MusicSource.Play();
         }
+
+        public void PlayMusic(MusicType music) => PlayMusic((int)music);
     }
 }

@@ -42,6 +42,8 @@ namespace Teltevel.Managers
             var combatData = await RollDicesAsync();
 
             // 2. Trigger Enemy & Item Effects
+            // Smirk reads PlayerDamage, so the rolled dice's damage is worked out before gimmicks.
+            combatData.CalculateBaseDamage();
             await EnemyManager.Instance.ExecuteGimmicks(combatData);
             // Gimmicks and items run before the base damage is calculated, so they change dice and
             // flags on the combat data rather than the final damage.

@@ -109,7 +109,7 @@ namespace Teltevel.Managers
             // GoldGained is used without a null check here, unlike in ResetShop.
             GoldGained.text = "Gold Won:+" + amount.ToString();
 
-            AudioManager.Instance.PlaySound(SfxType.GoldReceived);
+            AudioManager.Instance.PlaySound(SFXType.GoldReceived);
 
             // Pulse up to 1.2 over 0.2s, then back to 1 over 0.2s, so about 0.4s in total.
             GoldGained.transform.DOScale(1.2f, 0.2f).SetEase(Ease.OutQuad).OnComplete(() =>
