@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -338,13 +339,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Writes to the console.
+    /// Writes to the console, leaving out the colour tags that Unity's console would render.
     /// </summary>
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.WriteLine("Error: " + message);
+        private static string Plain(object message) => Regex.Replace(message?.ToString() ?? "Null", "</?color[^>]*>", "");
+        public static void Log(object message) => Console.WriteLine(Plain(message));
+        public static void LogWarning(object message) => Console.WriteLine("Warning: " + Plain(message));
+        public static void LogError(object message) => Console.WriteLine("Error: " + Plain(message));
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }
 
