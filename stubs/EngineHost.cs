@@ -89,7 +89,6 @@ namespace UnityEngine
             lock (posted) posted.Clear();
             DG.Tweening.DOTween.KillAll();
             Time.timeScale = 1f;
-            Time.time = Time.unscaledTime = 0f;
             fixedTime = 0f;
             IsLoaded = false;
             QuitRequested = false;
@@ -104,8 +103,6 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(context);
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.unscaledTime += deltaTime;
-            Time.time += Time.deltaTime;
 
             RunStarts();
 

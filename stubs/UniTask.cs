@@ -155,8 +155,23 @@ namespace Cysharp.Threading.Tasks
     internal sealed class StateMachineRunner<TStateMachine> where TStateMachine : IAsyncStateMachine
     {
         public TStateMachine StateMachine;
-        private Action moveNext;
-        public Action MoveNext => moveNext ??= () => StateMachine.MoveNext();
+        public void MoveNext() => StateMachine.MoveNext();
+    }
+
+    internal static class StateMachineRunner
+    {
+        /// <summary>
+        /// On the first await the builder's fields are set before the state machine is copied, so
+        /// the copy shares its promise and continuation.
+        /// </summary>
+        public static Action For<TStateMachine>(ref Action moveNext, ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
+        {
+            if (moveNext != null) return moveNext;
+            var runner = new StateMachineRunner<TStateMachine>();
+            moveNext = runner.MoveNext;
+            runner.StateMachine = stateMachine;
+            return moveNext;
+        }
     }
 
     public struct AsyncUniTaskMethodBuilder
@@ -181,12 +196,8 @@ namespace Cysharp.Threading.Tasks
 
         private Action Continuation<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
         {
-            if (moveNext != null) return moveNext;
             promise ??= new Promise();
-            var runner = new StateMachineRunner<TStateMachine>();
-            moveNext = runner.MoveNext;
-            runner.StateMachine = stateMachine;
-            return moveNext;
+            return StateMachineRunner.For(ref moveNext, ref stateMachine);
         }
     }
 
@@ -219,12 +230,8 @@ namespace Cysharp.Threading.Tasks
 
         private Action Continuation<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
         {
-            if (moveNext != null) return moveNext;
             promise ??= new Promise<T>();
-            var runner = new StateMachineRunner<TStateMachine>();
-            moveNext = runner.MoveNext;
-            runner.StateMachine = stateMachine;
-            return moveNext;
+            return StateMachineRunner.For(ref moveNext, ref stateMachine);
         }
     }
 
@@ -248,12 +255,6 @@ namespace Cysharp.Threading.Tasks
             => awaiter.UnsafeOnCompleted(Continuation(ref stateMachine));
 
         private Action Continuation<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
-        {
-            if (moveNext != null) return moveNext;
-            var runner = new StateMachineRunner<TStateMachine>();
-            moveNext = runner.MoveNext;
-            runner.StateMachine = stateMachine;
-            return moveNext;
-        }
+            => StateMachineRunner.For(ref moveNext, ref stateMachine);
     }
 }

@@ -177,7 +177,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     /// <summary>
@@ -208,8 +207,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
     }
 
     /// <summary>
@@ -272,7 +269,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
         public static Vector2 down => new Vector2(0f, -1f);
         public static Vector2 left => new Vector2(-1f, 0f);
@@ -441,9 +437,8 @@ namespace UnityEngine
     /// </summary>
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples };
+            => new AudioClip { name = name };
     }
 
     public class Material : Object
@@ -507,15 +502,9 @@ namespace UnityEngine
         public EmissionModule emission { get; } = new EmissionModule();
         public TextureSheetAnimationModule textureSheetAnimation { get; } = new TextureSheetAnimationModule();
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
 
         public void Play(bool withChildren = true) => isPlaying = true;
-
-        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
-        {
-            isPlaying = false;
-            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) particleCount = 0;
-        }
+        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) => isPlaying = false;
     }
 
     public class ParticleSystemRenderer : Renderer { }
@@ -554,6 +543,5 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 }

@@ -15,7 +15,7 @@ namespace Teltevel.Tests
     /// </summary>
     public class JobTests : SceneTest
     {
-        private static string Screens(GameScene scene) => string.Join(", ", scene.Panels.Where(p => p.gameObject.activeSelf).Select(p => p.name));
+        private static string Screens(GameScene scene) => string.Join(", ", scene.Panels.Where(p => p.gameObject.activeSelf && p.name != "TopBar").Select(p => p.name));
 
         private static string HP(float current, float max) => $"{current:F1} / {max:F1}";
 
@@ -88,7 +88,7 @@ namespace Teltevel.Tests
             Assert.Equal((100 - enemy) / 100f, scene.PlayerHPBar.fillAmount, 3);
             Assert.Equal("TakeDamage", scene.Effects.clip.name);
             Assert.Equal(("0", "0"), (scene.PlayerDiceText.text, scene.EnemyDiceText.text));
-            Assert.Single(Log.ToString().Split('\n').Where(l => l.Contains("Maestro: No gimmick")));
+            Assert.Single(Log.ToString().Split('\n'), l => l.Contains("Maestro: No gimmick"));
         }
 
         [Fact]
