@@ -74,7 +74,7 @@ namespace Teltevel.Tests
             Do(scene, "play");
 
             scene.Execute("roll");
-            while (scene.Effects.clip == null) Frames(1);
+            for (int frame = 0; frame < 600 && scene.Effects.clip == null; frame++) Frames(1);
             Assert.Equal("HighRoll", scene.Effects.clip.name);
             scene.Execute("roll");
             scene.RunUntilIdle();
@@ -335,7 +335,7 @@ namespace Teltevel.Tests
             scene.Execute("play");
             UIManager.Instance.TransitionToState(UIState.Shop).Forget();
             scene.Execute("options");
-            while (!combat.gameObject.activeSelf) Frames(1);
+            for (int frame = 0; frame < 600 && !combat.gameObject.activeSelf; frame++) Frames(1);
             Frames(3);
             Assert.True(combat.anchoredPosition.x > 0f);
             Assert.True(scene.Enemy.color.a < 1f);
