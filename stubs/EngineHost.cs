@@ -110,7 +110,7 @@ namespace UnityEngine
             while (fixedTime >= Time.fixedDeltaTime)
             {
                 fixedTime -= Time.fixedDeltaTime;
-                foreach (var b in Behaviours(false).ToList())
+                foreach (var b in FindObjects<MonoBehaviour>(false))
                 {
                     if (b.enabled && b.awoken) Call(b, "FixedUpdate");
                 }
@@ -233,7 +233,6 @@ namespace UnityEngine
                 var obj = destroyQueue[0];
                 destroyQueue.RemoveAt(0);
                 if (obj is GameObject go) DestroyNow(go);
-                else if (obj is Component c) { DestroyComponent(c); }
                 else obj.destroyed = true;
             }
         }
@@ -262,8 +261,6 @@ namespace UnityEngine
         internal static T[] FindObjects<T>(bool includeInactive) where T : Object
             => objects.Where(go => !go.destroyed && (includeInactive || go.activeInHierarchy))
                 .SelectMany(go => go.Components.OfType<T>()).Where(c => !c.destroyed).ToArray();
-
-        private static IEnumerable<MonoBehaviour> Behaviours(bool includeInactive) => FindObjects<MonoBehaviour>(includeInactive);
 
         /// <summary>
         /// Calls a lifecycle method the script declares, public or not, as Unity does; an exception

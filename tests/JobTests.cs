@@ -358,21 +358,20 @@ namespace Teltevel.Tests
         {
             var scene = Start();
             Do(scene, "play");
-            var icon = scene.InventorySlots[0].transform.GetChild(0);
-            scene.Execute("enter slot 1");
-            Frames(6);
-            Assert.True(icon.localScale.x > 1f);
-            Do(scene, "leave slot 1");
-            Assert.Equal(Vector3.one, icon.localScale);
+            Hover(scene, "slot 1", scene.InventorySlots[0].transform.GetChild(0));
 
             GameLoopManager.Instance.HandleShopTransition().Forget();
             scene.RunUntilIdle();
-            var shopIcon = scene.ShopSlots[0].transform.GetChild(0);
-            scene.Execute("enter shopslot 1");
+            Hover(scene, "shopslot 1", scene.ShopSlots[0].transform.GetChild(0));
+        }
+
+        private static void Hover(GameScene scene, string slot, Transform icon)
+        {
+            scene.Execute("enter " + slot);
             Frames(6);
-            Assert.True(shopIcon.localScale.x > 1f);
-            Do(scene, "leave shopslot 1");
-            Assert.Equal(Vector3.one, shopIcon.localScale);
+            Assert.True(icon.localScale.x > 1f);
+            Do(scene, "leave " + slot);
+            Assert.Equal(Vector3.one, icon.localScale);
         }
 
         [Fact]
