@@ -351,7 +351,7 @@ namespace UnityEngine
     /// </summary>
     public static class PlayerPrefs
     {
-        private static string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Teltevel", "PlayerPrefs.txt");
+        private static string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-prefs", "PlayerPrefs.txt");
         private static Dictionary<string, string> values;
 
         /// <summary>
