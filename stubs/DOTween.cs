@@ -10,9 +10,9 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum Ease { InOutSine, InQuad, OutQuad, InCubic, OutCubic, InBack, OutBack }
+    public enum LoopType { Restart, Yoyo }
+    public enum RotateMode { Fast, LocalAxisAdd }
     public delegate void TweenCallback();
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
@@ -60,14 +60,9 @@ namespace DG.Tweening
             finished?.Invoke();
         }
 
-        public void Kill(bool complete = false)
+        public void Kill()
         {
             if (!active) return;
-            if (complete)
-            {
-                Complete();
-                return;
-            }
             active = false;
             finished?.Invoke();
         }
@@ -200,7 +195,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.InOutSine: return -(MathF.Cos(MathF.PI * t) - 1f) / 2f;
                 case Ease.InQuad: return t * t;
                 case Ease.InCubic: return t * t * t;
@@ -247,10 +241,10 @@ namespace DG.Tweening
             tweens.Clear();
         }
 
-        internal static int Kill(object target, bool complete)
+        internal static int Kill(object target)
         {
             var killed = tweens.Where(t => t.active && ReferenceEquals(t.target, target)).ToList();
-            foreach (var tween in killed) tween.Kill(complete);
+            foreach (var tween in killed) tween.Kill();
             return killed.Count;
         }
 
@@ -317,11 +311,11 @@ namespace DG.Tweening
             => To(t, () => t.position.y, y => t.position = new Vector3(t.position.x, y, t.position.z), endValue, duration);
 
         /// <summary>
-        /// The axis-add modes turn by endValue from the current angles.
+        /// LocalAxisAdd turns by endValue from the current angles.
         /// </summary>
         public static TweenerCore<Vector3> DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            Vector3 end = mode == RotateMode.LocalAxisAdd || mode == RotateMode.WorldAxisAdd ? t.rotation.eulerAngles + endValue : endValue;
+            Vector3 end = mode == RotateMode.LocalAxisAdd ? t.rotation.eulerAngles + endValue : endValue;
             return To(t, () => t.rotation.eulerAngles, v => t.rotation = Quaternion.Euler(v), end, duration);
         }
 
@@ -361,7 +355,7 @@ namespace DG.Tweening
         /// <summary>
         /// Kills the tweens made on this very component.
         /// </summary>
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOKill(this Component target) => DOTween.Kill(target);
     }
 }
 

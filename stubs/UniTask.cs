@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
 {
-    public enum PlayerLoopTiming { Initialization, EarlyUpdate, FixedUpdate, PreUpdate, Update, PreLateUpdate, PostLateUpdate }
+    public enum PlayerLoopTiming { Update }
 
     /// <summary>
     /// The outcome of one task, shared by the task and whoever awaits it.
@@ -121,8 +121,6 @@ namespace Cysharp.Threading.Tasks
         internal UniTask(Promise<T> promise) => this.promise = promise;
 
         public Awaiter GetAwaiter() => new Awaiter(promise);
-
-        public void Forget() => promise?.Forget();
 
         public readonly struct Awaiter : ICriticalNotifyCompletion
         {

@@ -43,7 +43,7 @@ namespace UnityEngine
     }
 
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     /// <summary>
     /// A named node of the scene with its components and an active flag.
@@ -191,12 +191,10 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            instance.name = type.Name;
+            var instance = (T)Activator.CreateInstance(typeof(T), true);
+            instance.name = typeof(T).Name;
             return instance;
         }
     }
@@ -412,15 +410,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Blank art: a named texture with a size and nothing drawn in it.
+    /// Blank art: a named texture with nothing drawn in it.
     /// </summary>
     public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public int width { get; }
-        public int height { get; }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     /// <summary>
@@ -495,7 +491,6 @@ namespace UnityEngine
             private readonly Dictionary<int, Sprite> sprites = new Dictionary<int, Sprite>();
             public bool enabled { get; set; }
             public void SetSprite(int index, Sprite sprite) => sprites[index] = sprite;
-            public Sprite GetSprite(int index) => sprites.TryGetValue(index, out var s) ? s : null;
         }
 
         public MainModule main { get; } = new MainModule();

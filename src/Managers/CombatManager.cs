@@ -45,7 +45,7 @@ namespace Teltevel.Managers
             // Smirk reads PlayerDamage, so the rolled dice's damage is worked out before gimmicks.
             combatData.CalculateBaseDamage();
             await EnemyManager.Instance.ExecuteGimmicks(combatData);
-            // Gimmicks and items run before the base damage is calculated, so they change dice and
+            // Gimmicks and items run before the damage is calculated again, so they change dice and
             // flags on the combat data rather than the final damage.
             await InventoryManager.Instance.ExecuteActiveItems(combatData);
 
