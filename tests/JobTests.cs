@@ -5,6 +5,7 @@ using Teltevel.Data;
 using Teltevel.Enemy.Types;
 using Teltevel.Example;
 using Teltevel.Managers;
+using Teltevel.UI;
 using UnityEngine;
 using Xunit;
 
@@ -89,6 +90,12 @@ namespace Teltevel.Tests
             Assert.Equal("TakeDamage", scene.Effects.clip.name);
             Assert.Equal(("0", "0"), (scene.PlayerDiceText.text, scene.EnemyDiceText.text));
             Assert.Single(Log.ToString().Split('\n'), l => l.Contains("Maestro: No gimmick"));
+
+            UIEffects.HitStop(50f).Forget();
+            Frames(1);
+            UIEffects.HitStop(50f).Forget();
+            scene.RunUntilIdle();
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
@@ -212,6 +219,7 @@ namespace Teltevel.Tests
             Assert.Equal("VictoryPanel", Screens(scene));
             Assert.False(scene.Particles.isPlaying);
             Assert.Equal("Gold Won:+50", scene.GoldGainedText.text);
+            Assert.Equal("150", scene.GoldText.text);
             Assert.Equal("GoldReceived", scene.Effects.clip.name);
         }
 
@@ -268,6 +276,7 @@ namespace Teltevel.Tests
             Assert.Equal("100.0 / 100.0", scene.PlayerHPText.text);
             Assert.Same(scene.Bosses[1], EnemyManager.Instance.CurrentEnemy);
             Assert.Equal("120.0 / 120.0", scene.EnemyHPText.text);
+            Assert.Equal(1f, scene.PlayerDice[0].GetComponent<SpriteRenderer>().color.a);
 
             WinTheFight(scene);
             Do(scene, "return");
@@ -288,6 +297,7 @@ namespace Teltevel.Tests
 
             Do(scene, "menu");
             Assert.Equal("MenuPanel", Screens(scene));
+            Assert.Equal(1f, scene.Buttons["Play"].GetComponent<CanvasGroup>().alpha);
             Do(scene, "play");
             Assert.Equal("100.0 / 100.0", scene.PlayerHPText.text);
 

@@ -25,11 +25,13 @@ namespace Teltevel.Managers
 
         private float currentPlayerHP;
         private float currentEnemyHP;
+        private float baseMaxPlayerHP;
 
         private void Awake()
         {
             if (Instance == null) Instance = this;
             else Destroy(gameObject);
+            baseMaxPlayerHP = maxPlayerHP;
             // Fills the bars immediately, with no tween, at start-up.
             ResetHealths();
         }
@@ -46,7 +48,7 @@ namespace Teltevel.Managers
         public void ResetHealths()
         {
             // Undoes any permanent Max HP multipliers gained during the run.
-            maxPlayerHP = 100f;
+            maxPlayerHP = baseMaxPlayerHP;
             currentPlayerHP = maxPlayerHP;
             // Uses the current maxEnemyHP, which still belongs to the last boss until
             // InitializeEnemyHealth runs.

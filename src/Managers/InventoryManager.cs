@@ -100,8 +100,9 @@ namespace Teltevel.Managers
             if (useButton != null) useButton.gameObject.SetActive(false);
             await fromSlot.AnimateShrink();
             await toSlot.AnimateGrow(data);
-            // Cleared only after both animations have finished.
-            selectedSlot = null;
+            // Cleared only after both animations have finished, and only if no other slot was
+            // clicked meanwhile.
+            if (selectedSlot == fromSlot) selectedSlot = null;
         }
 
         public void ResetInventory()

@@ -53,8 +53,8 @@ namespace Teltevel.Managers
                 Destroy(gameObject);
             }
 
-            // visualGold stays 0 here, so the counter reads 0 until StartGoldEntryAnimation or a
-            // purchase tweens it up.
+            // visualGold stays 0 here, so the counter reads 0 until StartGoldEntryAnimation, AddGold
+            // or a purchase tweens it up.
             currentGold = initialGold;
             UpdateGoldUI();
 
@@ -98,13 +98,12 @@ namespace Teltevel.Managers
         }
 
         /// <summary>
-        /// The balance changes at once, but the counter text is refreshed from visualGold, so it
-        /// does not show the new amount until a later tween runs.
+        /// The balance changes at once, and the counter counts up to it as after a purchase.
         /// </summary>
         public void AddGold(int amount)
         {
             currentGold += amount;
-            UpdateGoldUI();
+            AnimateGold(currentGold).Forget();
 
             // GoldGained is used without a null check here, unlike in ResetShop.
             GoldGained.text = "Gold Won:+" + amount.ToString();

@@ -78,6 +78,8 @@ namespace Teltevel.Managers
         /// </summary>
         private async UniTask SetInitialState()
         {
+            // Transitions wait out the initial panels, which are not in activePanels until shown.
+            isTransitioning = true;
             // 1. Сначала мгновенно прячем всё, чтобы сбросить состояние
             foreach (var panel in allPanels)
             {
@@ -107,6 +109,7 @@ namespace Teltevel.Managers
                     activePanels.Add(panel);
                 }
             }
+            isTransitioning = false;
 
             // Музыка
             PlayMusicForState(CurrentState);

@@ -232,7 +232,7 @@ namespace Teltevel.UI
                     break;
             }
 
-            // The element is deactivated first and then its scale, rotation and position are
+            // The element is deactivated first and then its scale, rotation, position and alpha are
             // restored. That way the next entry, which reads positions saved during Initialize,
             // starts from the stored resting state and not from where the exit left it.
             gameObject.SetActive(false);
@@ -522,11 +522,13 @@ namespace Teltevel.UI
             if (isWorldSpace)
             {
                 transform.position = originalWorldPosition;
+                if (spriteRenderer != null) spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, 1f);
             }
             else if (rectTransform != null)
             {
                 rectTransform.anchoredPosition = originalAnchoredPosition;
             }
+            if (canvasGroup != null) canvasGroup.alpha = 1f;
         }
 
         #endregion

@@ -95,6 +95,9 @@ namespace Teltevel.UI
 
             if (priceText != null)
                 priceText.text = "";
+
+            if (itemName != null)
+                itemName.text = "";
         }
         
         public void ClearSlot()

@@ -186,8 +186,9 @@ namespace Teltevel.UI
         {
             if (target == null) return;
             // Scales to strength and back once. Two yoyo loops mean the whole pulse lasts 2 ×
-            // duration, which is 0.6 s with the defaults. The scale is absolute, so the target
-            // returns to 1 rather than to its starting scale.
+            // duration, which is 0.6 s with the defaults. The pulse starts from 1, so the target
+            // returns to 1 even when an earlier pulse is still running.
+            target.localScale = Vector3.one;
             target.DOScale(strength, duration)
                 .SetEase(Ease.OutQuad)
                 .SetLoops(2, LoopType.Yoyo);
@@ -310,21 +311,23 @@ namespace Teltevel.UI
 
         #region Combat Feedback
 
+        private static float hitStopTimeScale = 1f;
+
         /// <summary>
-        /// Sets Time.timeScale to 0 for durationMs milliseconds, then puts back the value read on
-        /// entry. Zero or negative durations return at once without touching the time scale. If two
-        /// calls overlap, the second one reads 0 as its "original" and leaves time frozen after
-        /// both finish.
+        /// Sets Time.timeScale to 0 for durationMs milliseconds, then puts back the running value
+        /// read on entry. Zero or negative durations return at once without touching the time
+        /// scale. A call that overlaps another keeps the value that the first one read, so time
+        /// runs again when they finish.
         /// </summary>
         public static async UniTask HitStop(float durationMs)
         {
             if (durationMs <= 0) return;
 
-            float originalTimeScale = Time.timeScale;
+            if (Time.timeScale > 0f) hitStopTimeScale = Time.timeScale;
             Time.timeScale = 0f;
             // Use unscaled delay to ensure the game actually resumes
             await UniTask.Delay((int)durationMs, ignoreTimeScale: true);
-            Time.timeScale = originalTimeScale;
+            Time.timeScale = hitStopTimeScale;
         }
 
         #endregion
