@@ -3,7 +3,7 @@ using Teltevel.Data;
 
 namespace Teltevel.Enemy.Types
 {
-    [CreateAssetMenuAttribute(fileName = "ClownEnemy", menuName = "Teltevel/Enemies/Clown")]
+    [CreateAssetMenu(fileName = "ClownEnemy", menuName = "Teltevel/Enemies/Clown")]
     public class ClownEnemy : BaseEnemy
     {
         [Header("Clown Gimmick Settings")]
@@ -20,8 +20,7 @@ namespace Teltevel.Enemy.Types
                 // Only sets a flag; the caller decides how damage is computed from it.
                 combatData.EnemyDamageIsAddition = true;
 
-                const string message = "Changed damage to ADDITION!";
-                LogGimmick($"{message} ({roll:F2} <= {ADDITION_CHANCE})");
+                LogGimmick($"Changed damage to ADDITION! ({roll:F2} <= {ADDITION_CHANCE})");
             }
             else
             {

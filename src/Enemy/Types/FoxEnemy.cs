@@ -3,7 +3,7 @@ using Teltevel.Data;
 
 namespace Teltevel.Enemy.Types
 {
-    [CreateAssetMenuAttribute(fileName = "FoxEnemy", menuName = "Teltevel/Enemies/Fox")]
+    [CreateAssetMenu(fileName = "FoxEnemy", menuName = "Teltevel/Enemies/Fox")]
     public class FoxEnemy : BaseEnemy
     {
         [Header("Fox Gimmick Settings")]

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Teltevel.Items.Attack
 {
-    [CreateAssetMenuAttribute(fileName = "DoubleSeal", menuName = "Teltevel/Items/Attack/Double Seal")]
+    [CreateAssetMenu(fileName = "DoubleSeal", menuName = "Teltevel/Items/Attack/Double Seal")]
     public class DoubleSeal : BaseItem
     {
         /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Teltevel.Items.Attack
 {
-    [CreateAssetMenuAttribute(fileName = "IronSword", menuName = "Teltevel/Items/Attack/Iron Sword")]
+    [CreateAssetMenu(fileName = "IronSword", menuName = "Teltevel/Items/Attack/Iron Sword")]
     public class IronSword : BaseItem
     {
         /// <summary>

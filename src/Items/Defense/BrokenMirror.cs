@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Teltevel.Items.Defense
 {
-    [CreateAssetMenuAttribute(fileName = "BrokenMirror", menuName = "Teltevel/Items/Defense/Broken Mirror")]
+    [CreateAssetMenu(fileName = "BrokenMirror", menuName = "Teltevel/Items/Defense/Broken Mirror")]
     public class BrokenMirror : BaseItem
     {
         /// <summary>

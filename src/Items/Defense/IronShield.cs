@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Teltevel.Items.Defense
 {
-    [CreateAssetMenuAttribute(fileName = "IronShield", menuName = "Teltevel/Items/Defense/Iron Shield")]
+    [CreateAssetMenu(fileName = "IronShield", menuName = "Teltevel/Items/Defense/Iron Shield")]
     public class IronShield : BaseItem
     {
         /// <summary>

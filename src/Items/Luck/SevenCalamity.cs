@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Teltevel.Items.Luck
 {
-    [CreateAssetMenuAttribute(fileName = "SevenCalamity", menuName = "Teltevel/Items/Luck/Seven Calamity")]
+    [CreateAssetMenu(fileName = "SevenCalamity", menuName = "Teltevel/Items/Luck/Seven Calamity")]
     public class SevenCalamity : BaseItem
     {
         /// <summary>
