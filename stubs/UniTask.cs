@@ -6,13 +6,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
-using System.Threading;
 using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
 {
-    public enum PlayerLoopTiming { Update }
-
     /// <summary>
     /// The outcome of one task, shared by the task and whoever awaits it.
     /// </summary>
@@ -73,7 +70,7 @@ namespace Cysharp.Threading.Tasks
         /// <summary>
         /// Waits for scaled game time, or for real time when ignoreTimeScale is true.
         /// </summary>
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
+        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false)
         {
             var p = new Promise();
             EngineHost.AddTimer(millisecondsDelay / 1000f, ignoreTimeScale, p.SetResult);

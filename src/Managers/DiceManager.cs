@@ -82,12 +82,7 @@ namespace Teltevel.Managers
                 if (renderers[0] != null) renderers[0].sprite = diceSprites[result1 - 1];
                 if (renderers[1] != null) renderers[1].sprite = diceSprites[result2 - 1];
 
-                await UniTask.Delay(
-                    (int)(animationFrameRate * 1000), 
-                    false,
-                    PlayerLoopTiming.Update, 
-                    default, false
-                );
+                await UniTask.Delay((int)(animationFrameRate * 1000));
                 // Elapsed time grows by the nominal frame time, not by the real time waited, so
                 // the roll can run a little longer than rollDuration.
                 elapsed += animationFrameRate;
