@@ -140,14 +140,14 @@ namespace Teltevel.Managers
         private async UniTask ApplyDamageAndEffects(CombatData combatData, float reflectedDamage)
         {
             // 1. Player Damage plus Reflected Damage
-            float totalToPlayer = combatData.PlayerDamage + reflectedDamage;
-            if (totalToPlayer > 0)
+            float totalToEnemy = combatData.PlayerDamage + reflectedDamage;
+            if (totalToEnemy > 0)
             {
                 // The player's damage plus any reflected damage goes to the enemy. The hit
                 // animation runs in the background while the turn continues.
-                HealthManager.Instance.TakeDamage(CombatantType.Enemy, totalToPlayer);
+                HealthManager.Instance.TakeDamage(CombatantType.Enemy, totalToEnemy);
                 // Pass damage to animation system
-                EnemyAnimationManager.Instance.AnimateHit(totalToPlayer).Forget();
+                EnemyAnimationManager.Instance.AnimateHit(totalToEnemy).Forget();
             }
 
             // 2. Standard Damage

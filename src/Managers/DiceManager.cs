@@ -122,7 +122,7 @@ namespace Teltevel.Managers
             List<UniTask> effectTasks = new();
             bool isPerfect = r1 == 6 && r2 == 6;
             // A double six uses the larger scale and adds a spin and a stronger zoom.
-            float current = isPerfect ? perfectRollScaleMultiplier : highRollScaleMultiplier;
+            float scaleMultiplier = isPerfect ? perfectRollScaleMultiplier : highRollScaleMultiplier;
 
             // 1. Dice Pop (Scale)
             foreach (var die in diceObjects)
@@ -130,7 +130,7 @@ namespace Teltevel.Managers
                 if (die == null) continue;
 
                 // Scale Tweening
-                Vector3 targetScale = die.transform.localScale * current;
+                Vector3 targetScale = die.transform.localScale * scaleMultiplier;
                 effectTasks.Add(die.transform
                     .DOScale(targetScale, effectDuration)
                     .SetEase(Ease.InOutSine) 

@@ -550,21 +550,21 @@ namespace Teltevel.UI
             // example, idleSpeed 2 gives 0.5 s and idleSpeed 1 gives 1 s. Values below 0.1,
             // including zero and negatives, are clamped to 0.1, which gives 10 s, so the division
             // never sees zero.
-            float speed = 1f / Mathf.Max(0.1f, idleSpeed);
+            float halfCycle = 1f / Mathf.Max(0.1f, idleSpeed);
 
             switch (idleAnimation)
             {
                 case IdleAnimationType.Float:
-                    StartFloatAnimation(speed);
+                    StartFloatAnimation(halfCycle);
                     break;
                 case IdleAnimationType.Sway:
-                    StartSwayAnimation(speed);
+                    StartSwayAnimation(halfCycle);
                     break;
                 case IdleAnimationType.Pulse:
-                    StartPulseAnimation(speed);
+                    StartPulseAnimation(halfCycle);
                     break;
                 case IdleAnimationType.Breathe:
-                    StartBreatheAnimation(speed);
+                    StartBreatheAnimation(halfCycle);
                     break;
             }
         }
@@ -583,7 +583,7 @@ namespace Teltevel.UI
             }
         }
 
-        private void StartFloatAnimation(float speed)
+        private void StartFloatAnimation(float halfCycle)
         {
             float offset = 10f * idleIntensity;
 
@@ -593,45 +593,45 @@ namespace Teltevel.UI
                 // unit against 10 anchored-position units. Yoyo with -1 loops moves up and back
                 // forever.
                 idleTween = transform
-                    .DOMoveY(originalWorldPosition.y + offset * 0.1f, speed)
+                    .DOMoveY(originalWorldPosition.y + offset * 0.1f, halfCycle)
                     .SetEase(Ease.InOutSine)
                     .SetLoops(-1, LoopType.Yoyo);
             }
             else if (rectTransform != null)
             {
                 idleTween = rectTransform
-                    .DOAnchorPosY(originalAnchoredPosition.y + offset, speed)
+                    .DOAnchorPosY(originalAnchoredPosition.y + offset, halfCycle)
                     .SetEase(Ease.InOutSine)
                     .SetLoops(-1, LoopType.Yoyo);
             }
         }
 
-        private void StartSwayAnimation(float speed)
+        private void StartSwayAnimation(float halfCycle)
         {
             float angle = 5f * idleIntensity;
 
             // From sets the start rotation to -angle, so the element swings between -5° and +5°
             // about Z at intensity 1. Any original Z rotation is ignored while the sway runs.
             idleTween = transform
-                .DOLocalRotate(new Vector3(0, 0, angle), speed)
+                .DOLocalRotate(new Vector3(0, 0, angle), halfCycle)
                 .From(new Vector3(0, 0, -angle))
                 .SetEase(Ease.InOutSine)
                 .SetLoops(-1, LoopType.Yoyo);
         }
 
-        private void StartPulseAnimation(float speed)
+        private void StartPulseAnimation(float halfCycle)
         {
             float pulseScale = 0.05f * idleIntensity;
 
             // At intensity 1, the element grows 5% above its original scale and back. The growth
             // multiplies originalScale, so non-uniform scales keep their proportions.
             idleTween = transform
-                .DOScale(originalScale * (1f + pulseScale), speed)
+                .DOScale(originalScale * (1f + pulseScale), halfCycle)
                 .SetEase(Ease.InOutSine)
                 .SetLoops(-1, LoopType.Yoyo);
         }
 
-        private void StartBreatheAnimation(float speed)
+        private void StartBreatheAnimation(float halfCycle)
         {
             // Breathe combines a 3% scale change with a lift of 5 units in UI, or 0.5 units in
             // world space, at intensity 1.
@@ -644,21 +644,21 @@ namespace Teltevel.UI
 
             if (isWorldSpace)
             {
-                sequence.Append(transform.DOScale(targetScale, speed).SetEase(Ease.InOutSine));
-                sequence.Join(transform.DOMoveY(originalWorldPosition.y + breatheOffset * 0.1f, speed).SetEase(Ease.InOutSine));
+                sequence.Append(transform.DOScale(targetScale, halfCycle).SetEase(Ease.InOutSine));
+                sequence.Join(transform.DOMoveY(originalWorldPosition.y + breatheOffset * 0.1f, halfCycle).SetEase(Ease.InOutSine));
             }
             else if (rectTransform != null)
             {
-                sequence.Append(transform.DOScale(targetScale, speed).SetEase(Ease.InOutSine));
-                sequence.Join(rectTransform.DOAnchorPosY(originalAnchoredPosition.y + breatheOffset, speed).SetEase(Ease.InOutSine));
+                sequence.Append(transform.DOScale(targetScale, halfCycle).SetEase(Ease.InOutSine));
+                sequence.Join(rectTransform.DOAnchorPosY(originalAnchoredPosition.y + breatheOffset, halfCycle).SetEase(Ease.InOutSine));
             }
             else
             {
-                sequence.Append(transform.DOScale(targetScale, speed).SetEase(Ease.InOutSine));
+                sequence.Append(transform.DOScale(targetScale, halfCycle).SetEase(Ease.InOutSine));
             }
 
             // The whole sequence yoyos, so the scale and the lift reverse together, each half
-            // taking speed seconds.
+            // taking halfCycle seconds.
             sequence.SetLoops(-1, LoopType.Yoyo);
             idleTween = sequence;
         }
