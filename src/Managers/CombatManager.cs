@@ -2,6 +2,7 @@ using UnityEngine;
 using Teltevel.Core;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -117,9 +118,9 @@ namespace Teltevel.Managers
             float reflectedPortion = 0f;
             // Reflection is tested after the cap, so a cap below 30 also turns reflection off. For
             // example, 36 damage reflects 18 and the player still takes all 36.
-            if (combatData.PlayerReflectionActive && combatData.EnemyDamage >= 30f)
+            if (combatData.PlayerReflectionActive && combatData.EnemyDamage >= BROKEN_MIRROR_DAMAGE_THRESHOLD)
             {
-                reflectedPortion = combatData.EnemyDamage * 0.5f;
+                reflectedPortion = combatData.EnemyDamage * BROKEN_MIRROR_REFLECTION_PERCENT;
             }
 
             return reflectedPortion;
@@ -134,7 +135,7 @@ namespace Teltevel.Managers
             );
 
             // Delay is in milliseconds.
-            await UniTask.Delay(300); // "Punch" moment to let numbers land
+            await UniTask.Delay((int)COMBAT_UI_UPDATE_DELAY_MS); // "Punch" moment to let numbers land
         }
 
         private async UniTask ApplyDamageAndEffects(CombatData combatData, float reflectedDamage)
@@ -154,9 +155,9 @@ namespace Teltevel.Managers
             HealthManager.Instance.TakeDamage(CombatantType.Player, combatData.EnemyDamage);
 
             // 3. Lifesteal
-            if (combatData.PlayerLifestealActive && combatData.PlayerDamage >= 20f)
+            if (combatData.PlayerLifestealActive && combatData.PlayerDamage >= VAMPIRE_TOOTH_DAMAGE_THRESHOLD)
             {
-                float healAmount = combatData.PlayerDamage * 0.25f;
+                float healAmount = combatData.PlayerDamage * VAMPIRE_TOOTH_LIFESTEAL_PERCENT;
                 // Lifesteal uses the player's outgoing damage without the reflected part. For
                 // example, 24 damage heals 6.
                 HealthManager.Instance.Heal(CombatantType.Player, healAmount);
@@ -166,7 +167,7 @@ namespace Teltevel.Managers
         private async UniTask CleanupTurn()
         {
             await DiceManager.Instance.ResetDiceTexts();
-            await UniTask.Delay(100);
+            await UniTask.Delay((int)COMBAT_CLEANUP_DELAY_MS);
         }
 
         private void CheckGameOver()

@@ -5,6 +5,7 @@ using Teltevel.Core;
 using TMPro;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -28,8 +29,8 @@ namespace Teltevel.Managers
         [SerializeField] List<Sprite> diceSprites; // Index 0 = 1, Index 1 = 2...
         
         [Header("Settings")]
-        [SerializeField] float rollDuration = 1f;
-        [SerializeField] float animationFrameRate = 0.05f;
+        [SerializeField] float rollDuration = DICE_ROLL_DURATION;
+        [SerializeField] float animationFrameRate = DICE_ANIMATION_FRAME_RATE;
 
         [Header("Pulse Effects")]
         [SerializeField] float highRollTrashold = 16f; 
@@ -75,8 +76,8 @@ namespace Teltevel.Managers
 
             while (elapsed < rollDuration)
             {
-                result1 = UnityEngine.Random.Range(1, 7);
-                result2 = UnityEngine.Random.Range(1, 7);
+                result1 = UnityEngine.Random.Range(MIN_DICE_VALUE, MAX_DICE_VALUE + 1);
+                result2 = UnityEngine.Random.Range(MIN_DICE_VALUE, MAX_DICE_VALUE + 1);
 
                 // Indexing 0 and 1 assumes each dice list has at least two entries.
                 if (renderers[0] != null) renderers[0].sprite = diceSprites[result1 - 1];
@@ -90,8 +91,8 @@ namespace Teltevel.Managers
 
             // The final faces are drawn anew after the loop. This also covers a duration of zero
             // or less, where the loop never runs.
-            result1 = UnityEngine.Random.Range(1, 7);
-            result2 = UnityEngine.Random.Range(1, 7);
+            result1 = UnityEngine.Random.Range(MIN_DICE_VALUE, MAX_DICE_VALUE + 1);
+            result2 = UnityEngine.Random.Range(MIN_DICE_VALUE, MAX_DICE_VALUE + 1);
             
             if (renderers[0] != null) renderers[0].sprite = diceSprites[result1 - 1];
             if (renderers[1] != null) renderers[1].sprite = diceSprites[result2 - 1];
@@ -120,7 +121,7 @@ namespace Teltevel.Managers
         private async UniTaskVoid ApplyHighRollEffects(List<GameObject> diceObjects, int r1, int r2)
         {
             List<UniTask> effectTasks = new();
-            bool isPerfect = r1 == 6 && r2 == 6;
+            bool isPerfect = r1 == MAX_DICE_VALUE && r2 == MAX_DICE_VALUE;
             // A double six uses the larger scale and adds a spin and a stronger zoom.
             float scaleMultiplier = isPerfect ? perfectRollScaleMultiplier : highRollScaleMultiplier;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
 using Teltevel.UI;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -65,7 +66,7 @@ namespace Teltevel.Managers
             // Bobs 0.3 units above the recorded position, not the current one, and loops until
             // stopped.
             idleAnimation = enemyRenderer.transform
-                .DOMoveY(originalEnemyPosition.y + 0.3f, 1.5f)
+                .DOMoveY(originalEnemyPosition.y + ENEMY_IDLE_FLOAT_STRENGTH, ENEMY_IDLE_FLOAT_DURATION)
                 .SetEase(Ease.InOutSine)
                 .SetLoops(-1, LoopType.Yoyo);
         }
@@ -109,15 +110,15 @@ namespace Teltevel.Managers
             if (enemyRenderer == null) return;
 
             // 1. Visual Flash (Fire & Forget)
-            UIEffects.FlashColorWorld(enemyRenderer, Color.red, 0.15f).Forget();
+            UIEffects.FlashColorWorld(enemyRenderer, Color.red, ENEMY_HIT_FLASH_DURATION).Forget();
 
             // 2. Hit Stop, then Local Shake
             StopIdleAnimation();
             // The idle tween is stopped before the pause and the shake so it does not fight the
             // position shake. It restarts only after both shakes end.
-            await UIEffects.HitStop(50f);
+            await UIEffects.HitStop(HIT_STOP_DURATION_MS);
             var reactTask = enemyRenderer.transform
-                .DOShakePosition(0.4f, 0.5f, 15, 90, false, true)
+                .DOShakePosition(ENEMY_HIT_SHAKE_DURATION, ENEMY_HIT_SHAKE_STRENGTH, 15, 90, false, true)
                 .ToUniTask();
 
             // 3. Global Shake
@@ -129,10 +130,10 @@ namespace Teltevel.Managers
                 // Base 0.3 scaled by (1 + Damage / 50)
                 // 20 dmg = 0.42, 40 dmg = 0.54
                 float multiplier = 1.0f + (damage / 50.0f);
-                float finalAmp = 0.3f * multiplier;
+                float finalAmp = SCREEN_SHAKE_STRENGTH * multiplier;
 
                 cameraTask = cameraTransform
-                    .DOShakePosition(1f, finalAmp, 10, 90, false, true)
+                    .DOShakePosition(SCREEN_SHAKE_DURATION, finalAmp, 10, 90, false, true)
                     .ToUniTask();
             }
 
@@ -157,10 +158,10 @@ namespace Teltevel.Managers
             {
                 // The shake finishes before fade, shrink and spin start together.
                 await enemyRenderer.transform
-                    .DOShakePosition(0.4f, 0.5f, 20, 90, false, true)
+                    .DOShakePosition(ENEMY_DEATH_SHAKE_DURATION, 0.5f, 20, 90, false, true)
                     .ToUniTask();
 
-                var fadeTask = enemyRenderer.DOFade(0f, 0.8f).ToUniTask();
+                var fadeTask = enemyRenderer.DOFade(0f, ENEMY_DEATH_FADE_DURATION).ToUniTask();
                 
                 var scaleTask = enemyRenderer.transform
                     .DOScale(0f, 0.8f)

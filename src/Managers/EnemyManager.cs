@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using Teltevel.Data;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -55,9 +56,9 @@ namespace Teltevel.Managers
             // Checked from the deepest phase down so one large hit jumps straight to the right
             // phase. For example, 100 to 20 of 100 HP is 0.2, so phase 3 is shown and phases 1 and
             // 2 are skipped. lastTriggeredPhase only rises, so healing never reverts the sprite.
-            if (percentage <= 0.25f && lastTriggeredPhase < 3) { lastTriggeredPhase = 3; UpdateSprite(3); }
-            else if (percentage <= 0.5f && lastTriggeredPhase < 2) { lastTriggeredPhase = 2; UpdateSprite(2); }
-            else if (percentage <= 0.75f && lastTriggeredPhase < 1) { lastTriggeredPhase = 1; UpdateSprite(1); }
+            if (percentage <= ENEMY_PHASE_3_THRESHOLD && lastTriggeredPhase < 3) { lastTriggeredPhase = 3; UpdateSprite(3); }
+            else if (percentage <= ENEMY_PHASE_2_THRESHOLD && lastTriggeredPhase < 2) { lastTriggeredPhase = 2; UpdateSprite(2); }
+            else if (percentage <= ENEMY_PHASE_1_THRESHOLD && lastTriggeredPhase < 1) { lastTriggeredPhase = 1; UpdateSprite(1); }
         }
 
         private void UpdateSprite(int phase)

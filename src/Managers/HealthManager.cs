@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -20,8 +21,8 @@ namespace Teltevel.Managers
         [SerializeField] private TextMeshProUGUI enemyHPText;
 
         [Header("Settings")]
-        [SerializeField] private float maxPlayerHP = 100f;
-        [SerializeField] private float maxEnemyHP = 100f;
+        [SerializeField] private float maxPlayerHP = DEFAULT_PLAYER_MAX_HP;
+        [SerializeField] private float maxEnemyHP = DEFAULT_ENEMY_MAX_HP;
 
         private float currentPlayerHP;
         private float currentEnemyHP;
@@ -137,7 +138,7 @@ namespace Teltevel.Managers
         /// A duration of 0 snaps the bar; otherwise it tweens over half a second. Text shows one
         /// decimal place, for example "62.5 / 125.0".
         /// </summary>
-        private void UpdateUI(CombatantType side, float duration = 0.5f)
+        private void UpdateUI(CombatantType side, float duration = HP_BAR_ANIMATION_DURATION)
         {
             if (side == CombatantType.Player)
             {

@@ -5,6 +5,7 @@ using Cysharp.Threading.Tasks;
 using Teltevel.Data;
 using Teltevel.Core;
 using Teltevel.UI;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -27,7 +28,7 @@ namespace Teltevel.Managers
         [SerializeField] private List<ActiveSlot> activeSlots;
 
         [Header("Active Items Settings")]
-        [SerializeField] private int activationDelayMs = 300;
+        [SerializeField] private int activationDelayMs = (int)ITEM_ACTIVATION_DELAY_MS;
 
         private InventorySlot selectedSlot;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Teltevel.Data;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -27,8 +28,8 @@ namespace Teltevel.Managers
                 case ItemEffectType.IronSword:
                     Debug.Log("<color=cyan>[Item]</color> Iron Sword activated: Adding bonus to smallest die.");
                     // On a tie, die 1 receives the +2.
-                    if (combatData.PlayerDice1 <= combatData.PlayerDice2) combatData.PlayerDice1 += 2;
-                    else combatData.PlayerDice2 += 2;
+                    if (combatData.PlayerDice1 <= combatData.PlayerDice2) combatData.PlayerDice1 += IRON_SWORD_BONUS;
+                    else combatData.PlayerDice2 += IRON_SWORD_BONUS;
                     break;
                 case ItemEffectType.VampireTooth:
                     Debug.Log("<color=cyan>[Item]</color> Vampire Tooth activated: Lifesteal enabled.");
@@ -46,23 +47,23 @@ namespace Teltevel.Managers
                     Debug.Log($"<color=cyan>[Item]</color> Iron Shield activated: Capping incoming damage at 20.");
                     // Sets the cap rather than lowering it, so the value is 20 no matter what it
                     // was before.
-                    combatData.PlayerDamageCap = 20f;
+                    combatData.PlayerDamageCap = IRON_SHIELD_DAMAGE_CAP;
                     break;
                 case ItemEffectType.SpareBelt:
                     Debug.Log($"<color=cyan>[Item]</color> Spare Belt activated: Permanently increasing Max HP.");
                     // Multiplies, so repeated uses compound: 100 becomes 125, then 156.25.
-                    HealthManager.Instance.UpdateMaxHP(CombatantType.Player, 1.25f);
+                    HealthManager.Instance.UpdateMaxHP(CombatantType.Player, SPARE_BELT_HP_MULTIPLIER);
                     break;
                 case ItemEffectType.TrickDie:
                     Debug.Log("<color=cyan>[Item]</color> Trick Die activated: Checking for doubles...");
                     // Multiplies into the existing factor, so two Trick Dice on doubles give x4.
-                    if (combatData.PlayerDice1 == combatData.PlayerDice2) { Debug.Log($"Doubles detected! Damage Multiplier x2 applied."); combatData.PlayerDamageMultiplier *= 2f; }
+                    if (combatData.PlayerDice1 == combatData.PlayerDice2) { Debug.Log($"Doubles detected! Damage Multiplier x2 applied."); combatData.PlayerDamageMultiplier *= TRICK_DIE_DAMAGE_MULTIPLIER; }
                     break;
                 case ItemEffectType.SevenCalamity:
                     Debug.Log("<color=cyan>[Item]</color> Seven Calamity activated: Checking for sum of 7...");
                     // The sum is taken after any earlier item has changed the dice, such as Iron
                     // Sword's +2.
-                    if (combatData.PlayerDice1 + combatData.PlayerDice2 == 7) { Debug.Log($"Sum is 7! +{SUM7_BONUS} Damage Bonus added."); combatData.PlayerDamageBonus += SUM7_BONUS; }
+                    if (combatData.PlayerDice1 + combatData.PlayerDice2 == SEVEN_CALAMITY_SUM_TARGET) { Debug.Log($"Sum is 7! +{SUM7_BONUS} Damage Bonus added."); combatData.PlayerDamageBonus += SUM7_BONUS; }
                     break;
                 case ItemEffectType.AgainAndAgain:
                     Debug.Log("<color=cyan>[Item]</color> Again and Again activated: Reroll enabled if damage is lower than enemy.");

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Teltevel.Data;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -91,7 +92,7 @@ namespace Teltevel.Managers
             if (currentBossData == null || mainParticleSystem == null) return;
             // Phase multipliers: 1x, 1.5x, 2.5x. A boss with base intensity 10 emits 25 per second
             // in phase 3.
-            float multiplier = phase switch { 1 => 1f, 2 => 1.5f, 3 => 2.5f, _ => 1f };
+            float multiplier = phase switch { 1 => PARTICLE_PHASE_1_MULT, 2 => PARTICLE_PHASE_2_MULT, 3 => PARTICLE_PHASE_3_MULT, _ => 1f };
             UpdateParticleStats(multiplier);
         }
 
