@@ -7,6 +7,7 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Teltevel.UI;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -17,7 +18,7 @@ namespace Teltevel.Managers
     public class ShopManager : MonoBehaviour
     {
         [Header("Settings")]
-        [SerializeField] private int initialGold = 100;
+        [SerializeField] private int initialGold = DEFAULT_INITIAL_GOLD;
         [SerializeField] private List<ItemData> itemsAvailable;
 
         [Header("UI References")]
@@ -80,7 +81,7 @@ namespace Teltevel.Managers
             {
                 buyButton.gameObject.SetActive(true);
                 // Выдавливание кнопки (до 1.1)
-                buyButton.transform.DOScale(1.1f, 0.2f).SetEase(Ease.OutQuad);
+                buyButton.transform.DOScale(SHOP_BUY_BUTTON_SCALE, SHOP_ANIMATION_DURATION).SetEase(Ease.OutQuad);
             }
 
             // 2. ПОКАЗ В INFO BAR
@@ -111,15 +112,15 @@ namespace Teltevel.Managers
             AudioManager.Instance.PlaySound(SFXType.GoldReceived);
 
             // Pulse up to 1.2 over 0.2s, then back to 1 over 0.2s, so about 0.4s in total.
-            GoldGained.transform.DOScale(1.2f, 0.2f).SetEase(Ease.OutQuad).OnComplete(() =>
+            GoldGained.transform.DOScale(SHOP_GOLD_PULSE_SCALE, SHOP_ANIMATION_DURATION).SetEase(Ease.OutQuad).OnComplete(() =>
             {
-                GoldGained.transform.DOScale(1f, 0.2f).SetEase(Ease.InQuad);
+                GoldGained.transform.DOScale(1f, SHOP_ANIMATION_DURATION).SetEase(Ease.InQuad);
             });
 
             if (goldText != null)
             {
-                goldText.transform.DOScale(1.2f, 0.2f).SetEase(Ease.OutQuad)
-                        .OnComplete(() => goldText.transform.DOScale(1.0f, 0.2f).SetEase(Ease.InQuad));
+                goldText.transform.DOScale(SHOP_GOLD_PULSE_SCALE, SHOP_ANIMATION_DURATION).SetEase(Ease.OutQuad)
+                        .OnComplete(() => goldText.transform.DOScale(1.0f, SHOP_ANIMATION_DURATION).SetEase(Ease.InQuad));
             }
 
             // --- ВЫЗОВ СОБЫТИЯ ДЛЯ РЕЛИКВИЙ ---
@@ -163,10 +164,10 @@ namespace Teltevel.Managers
                 // Визуализация ошибки (дрожь, вспышка красным)
                 if (goldText != null)
                 {
-                    UIEffects.Shake(goldText.transform, 10f, 0.4f);
+                    UIEffects.Shake(goldText.transform, SHOP_SHAKE_STRENGTH, SHOP_SHAKE_DURATION);
                     // Only the flash is awaited; the 0.4s shake may still be running when false
                     // comes back.
-                    await UIEffects.FlashColor(goldText, Color.red, 0.3f);
+                    await UIEffects.FlashColor(goldText, Color.red, SHOP_FLASH_DURATION);
                 }
                 return false;
             }
@@ -211,7 +212,7 @@ namespace Teltevel.Managers
                     shopSlots[i].Setup(item, item.price);
 
                     // Анимация появления слота из воздуха (Bounce)
-                    tasks.Add(UIEffects.BounceIn(shopSlots[i].transform, 0f, 0.4f));
+                    tasks.Add(UIEffects.BounceIn(shopSlots[i].transform, 0f, BOUNCE_IN_DURATION));
                 }
                 else
                 {
@@ -320,7 +321,7 @@ namespace Teltevel.Managers
             {
                 visualGold = x;
                 UpdateGoldUI(); // Обновляем текст в каждом кадре твина
-            }, targetValue, 0.2f).SetEase(Ease.OutQuad);
+            }, targetValue, SHOP_ANIMATION_DURATION).SetEase(Ease.OutQuad);
 
             await goldTween.AsyncWaitForCompletion();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using System.Linq;
 using Teltevel.UI;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.Managers
 {
@@ -18,7 +19,7 @@ namespace Teltevel.Managers
         [SerializeField] private UIState initialState;
 
         [Header("Settings")]
-        [SerializeField] private float defaultTransitionDuration = 0.5f;
+        [SerializeField] private float defaultTransitionDuration = DEFAULT_UI_TRANSITION_DURATION;
         [SerializeField] private bool animateInitialState = true;
 
         [Header("Debug")]

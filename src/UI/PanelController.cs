@@ -5,6 +5,7 @@ using UnityEngine;
 using DG.Tweening;
 using Teltevel.Managers;
 using Teltevel.Core;
+using static Teltevel.Core.GameConfig;
 
 namespace Teltevel.UI
 {
@@ -157,7 +158,7 @@ namespace Teltevel.UI
             
             // customDuration wins over the caller's override; with neither set, 0.5 seconds is
             // used.
-            float duration = customDuration > 0 ? customDuration : (durationOverride ?? 0.5f);
+            float duration = customDuration > 0 ? customDuration : (durationOverride ?? DEFAULT_UI_TRANSITION_DURATION);
             
             // Animate panel itself (if enabled)
             if (animateSelf)
@@ -213,7 +214,7 @@ namespace Teltevel.UI
                 canvasGroup.blocksRaycasts = false;
             }
             
-            float duration = customDuration > 0 ? customDuration : (durationOverride ?? 0.5f);
+            float duration = customDuration > 0 ? customDuration : (durationOverride ?? DEFAULT_UI_TRANSITION_DURATION);
             
             // Animate children out first (reverse order)
             if (animateChildren && childElements.Count > 0)
